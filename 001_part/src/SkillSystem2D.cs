@@ -13,7 +13,7 @@ using UnityEngine;
 /// - 恰一端在圆内 → 从交点切一刀；与圆两次相交 → 横切成两段
 /// - 剩余长度 &lt; keepSegmentMinLength 的小尾巴丢弃
 /// </summary>
-public class SkillSystem2D : MonoBehaviour
+public partial class SkillSystem2D : MonoBehaviour
 {
     /// <summary>
     /// Tool states. None means no skill is active, and Update does nothing in that state.

@@ -5,61 +5,12 @@ using Random = UnityEngine.Random;
 
 public partial class SkillSystem2D : MonoBehaviour
 {
-    public enum Mode { None, DrawWall, Erase }
-
     #region Inspector Params
-    [Header("引用")]
-    public CrosshairUI crosshair;
-    public PlayerActionState actionState;     // 可选：用于读取按键配置
-
-    [Header("墙体外观/物理")]
-    public Color wallColor = new Color(1f, 0.65f, 0f, 0.8f);
-    [Min(0.01f)] public float wallWidth = 0.35f;
-    [Min(0.01f)] public float wallThickness = 0.35f;
-    [Min(0.1f)] public float maxWallLength = 20f;
-
-    [Header("擦除（基本）")]
-    [Tooltip("擦除半径：圈多大就切多大")]
-    [Min(0.05f)] public float eraseRadius = 1.5f;
-    [Tooltip("可擦除的对象层（至少包含 Wall + Residue）")]
-    public LayerMask erasableMask;                  // 至少包含 Wall + Residue
-
-    [Header("擦除（手感微调）")]
-    [Tooltip("裁剪后若剩余线段长度 < 此值则丢弃，避免针尖小段")]
-    [Min(0f)] public float keepSegmentMinLength = 0.02f;
-    [Tooltip("对擦除半径做 +/- 偏移，正值更“宽松”，负值更“严格”")]
-    public float radiusPadding = 0f;
-    [Tooltip("端点/贴边的容差，正值更容易将端点判定在圆内")]
-    [Min(0f)] public float boundaryEps = 1e-6f;     // 数值容差，常用保持默认
-    [Tooltip("仅触到端点/切线时，也强制裁剪端头")]
-    public bool cutWhenTangentOrEndpoint = true;
-
-    [Header("层设置")]
-    public string wallLayerName = "Wall";
-    public string residueLayerName = "Residue";    
-
-    [Header("Z 轴/排序（2D 可不调）")]
-    public float skillZ = 0f;
-    public string wallSortingLayer = "Default";
-    public int wallSortingOrder = 0;
-
-    public static SkillSystem2D Instance { get; private set; }
- 
-    public Mode CurrentMode { get; private set; } = Mode.None;
-
     // 仅用于场景 Gizmos 可视化
     readonly List<(Bounds b, float width, float depth)> _gizmoBounds = new List<(Bounds, float, float)>();
     #endregion
 
     #region Unity
-    void Awake()
-    {
-        // A duplicate destroys its whole GameObject, not just this component.
-        if (Instance != null && Instance != this) { Destroy(gameObject); return; }
-        Instance = this;
-        if (crosshair != null) crosshair.SetDefault();
-    }
-
     void OnDestroy()
     {
         // The static is cleared only if it points here, so a destroyed duplicate cannot wipe the
@@ -85,27 +36,6 @@ public partial class SkillSystem2D : MonoBehaviour
 
             Gizmos.DrawCube(c, size);
         }
-    }
-    #endregion
-
-    #region 技能按钮
-    public void EnterDrawWall()
-    {
-        // Only the mode and the crosshair change here.
-        CurrentMode = Mode.DrawWall;
-        if (crosshair != null) crosshair.SetSkill(1);
-    }
-
-    public void EnterErase()
-    {
-        CurrentMode = Mode.Erase;
-        if (crosshair != null) crosshair.SetSkill(2);
-    }
-
-    public void CancelMode()
-    {
-        CurrentMode = Mode.None;
-        if (crosshair != null) crosshair.SetDefault();
     }
     #endregion
 
@@ -244,14 +174,11 @@ public partial class SkillSystem2D : MonoBehaviour
     }
     #endregion
 
-    #region 
-    // Pass 2: 碎片
-    public void RegisterResidue(GameObject residue)
+    // 线段任一端点在圆内，或线段与圆有交点，即视为与圆相交
+    static bool WallIntersectsCircle(Wall2D w, Vector2 center, float radius)
     {
+        if (Vector2.Distance(w.a, center) <= radius || Vector2.Distance(w.b, center) <= radius) return true;
+        float t0, t1;
+        return SegmentCircleIntersections(w.a, w.b, center, radius, out t0, out t1) > 0;
     }
-
-    public void UnregisterResidue(GameObject residue)
-    {
-    }
-    #endregion    
 }
