@@ -57,10 +57,12 @@ public class AiAtt : MonoBehaviour
         // 5. 強制修正子彈的朝向
         bulletObj.transform.rotation = Quaternion.Euler(0, 0, angle);
 
+        // 告訴子彈發射者及其碰撞體，避免打到自己
+        AiBullet aiBullet = bulletObj.GetComponent<AiBullet>();
+        if (aiBullet != null) aiBullet.Init(transform, GetComponentsInChildren<Collider2D>());
+
         // 6. 給予子彈推力
         Rigidbody2D rb = bulletObj.GetComponent<Rigidbody2D>();
-        // The velocity is set on the spawned prefab directly, so any Launch or Init on an AiBullet
-        // is skipped and owner colliders are never ignored.
         if (rb != null)
         {
             // 設定速度，而不是 Addforce。這更直觀。

@@ -194,6 +194,7 @@ public partial class SkillSystem2D : MonoBehaviour
             if (Vector2.Distance(startPos, endPos) >= 0.05f)
             {
                 BakeWallLine(startPos, endPos);
+                if (actionState) actionState.NotifySkillCastComplete(1); // 技能1完成：音效与冷却
             }
             // 结束本次绘制即退出技能
             CancelMode();
@@ -239,8 +240,17 @@ public partial class SkillSystem2D : MonoBehaviour
 
     private void UpdateErase()
     {
+        // 擦除后松开左键：技能2完成（音效与冷却），退出技能
+        if (drawing && Input.GetMouseButtonUp(0))
+        {
+            if (actionState) actionState.NotifySkillCastComplete(2);
+            CancelMode();
+            return;
+        }
+
         // Erasing runs every frame while the left button is held, not once per click.
         if (!Input.GetMouseButton(0)) return;
+        drawing = true;
 
         Vector2 O = GetMouseWorld();
         // Padding may be negative, so the radius is floored at 0. Example: 0.6 + (-0.1) = 0.5.

@@ -1,5 +1,6 @@
 using UnityEngine;
 
+[RequireComponent(typeof(LineRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D))]
 public class Wall2D : MonoBehaviour
 {
     //public cs可以呼叫這兩條向量線
@@ -15,12 +16,12 @@ public class Wall2D : MonoBehaviour
         a = p0;
         b = p1;
 
-        // 方向与中点
+        // 方向
         Vector2 dir = (b - a).normalized;
-        Vector2 mid = (a + b) * 0.5f;
 
-        // 把中心放到中点
-        transform.position = new Vector3(mid.x, mid.y, transform.position.z);
+        // 把起点放到 a，并让局部 x 轴沿 a→b（局部端点为 [0..len]）
+        transform.position = new Vector3(a.x, a.y, transform.position.z);
+        transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
 
         // 让 LineRenderer 保持“局部坐标”为正
         if (!lr) lr = GetComponent<LineRenderer>();
