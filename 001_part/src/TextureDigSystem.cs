@@ -43,6 +43,9 @@ public class TextureDigSystem : MonoBehaviour
 
     void Update()
     {
+        // 瞄準被取消（ESC／右鍵）時，一併退出挖掘模式
+        if (isDigMode && PlayerActionState.Instance != null && PlayerActionState.Instance.CanShoot) HandleModeToggle();
+
         if (isDigMode)
         {
             HandleInput();
