@@ -20,13 +20,13 @@ public class SkillTests : SceneTest
     [Fact]
     public void DrawingBakesAWallOnTheWallLayerAndStartsSkillOnesCooldown()
     {
-        Run("key Alpha1", "drag -2 2 2 2", "wait 0.1");
+        Run("key Alpha1", "drag 2 -2 2 2", "wait 0.1");
 
         Wall2D wall = Walls().Single();
-        Near(new Vector2(-2f, 2f), wall.a);
+        Near(new Vector2(2f, -2f), wall.a);
         Near(new Vector2(2f, 2f), wall.b);
         Assert.Equal(LayerMask.NameToLayer("Wall"), wall.gameObject.layer);
-        Assert.Same(wall.gameObject, Physics2D.OverlapPoint(new Vector2(1.5f, 2f), LayerMask.GetMask("Wall")).gameObject);
+        Assert.Same(wall.gameObject, Physics2D.OverlapPoint(new Vector2(2f, -1.5f), LayerMask.GetMask("Wall")).gameObject);
         Assert.Equal("draw", Played());
         Assert.Equal("4", Label(1));
         Assert.Equal(PlayerActionState.Mode.Combat, State.CurrentMode);
