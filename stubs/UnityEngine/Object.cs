@@ -32,7 +32,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => $"{name} ({GetType().Name})";
 
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
 

@@ -23,8 +23,7 @@ namespace UnityEngine
     public enum RigidbodyInterpolation2D
     {
         None,
-        Interpolate,
-        Extrapolate
+        Interpolate
     }
 
     public sealed class Rigidbody2D : Component

@@ -9,8 +9,7 @@ namespace UnityEngine
     public enum FilterMode
     {
         Point,
-        Bilinear,
-        Trilinear
+        Bilinear
     }
 
     public sealed class Texture2D : Object
@@ -123,8 +122,7 @@ namespace UnityEngine
 
     public enum LineAlignment
     {
-        View,
-        TransformZ
+        View
     }
 
     public sealed class LineRenderer : Renderer

@@ -104,8 +104,6 @@ namespace UnityEngine.UI
         public enum Type
         {
             Simple,
-            Sliced,
-            Tiled,
             Filled
         }
 
@@ -113,8 +111,6 @@ namespace UnityEngine.UI
         {
             Horizontal,
             Vertical,
-            Radial90,
-            Radial180,
             Radial360
         }
 
