@@ -52,12 +52,12 @@ public class SkillTests : SceneTest
     [Fact]
     public void ErasingCutsAWallInTwoAndStartsSkillTwosCooldown()
     {
-        Run("key Alpha1", "drag -2 2 2 2", "key Alpha2", "mouse 0 2", "down", "up", "wait 0.1");
+        Run("key Alpha1", "drag -4 -3 4 -3", "key Alpha2", "mouse 0 -3", "down", "wait 0.1", "up");
 
         Wall2D[] walls = Walls();
         Assert.Equal(2, walls.Length);
-        Near(new Vector2(-0.6f, 2f), walls[0].b);
-        Near(new Vector2(0.6f, 2f), walls[1].a);
+        Near(new Vector2(-0.6f, -3f), walls[0].b);
+        Near(new Vector2(0.6f, -3f), walls[1].a);
         Assert.Equal("draw erase", Played());
         Assert.Equal("3", Label(2));
         Assert.Equal(SkillSystem2D.Mode.None, scene.skillSystem.CurrentMode);
@@ -76,10 +76,10 @@ public class SkillTests : SceneTest
         enemyWall.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.35f);
         enemyWall.transform.position = new Vector3(0.5f, -2f, 0f);
 
-        Run("key Alpha1", "drag -2 2 2 2", "key Alpha2", "mouse 2 2", "down", "up");
+        Run("key Alpha1", "drag -2 2 2 2", "key Alpha2", "mouse 2 2", "down", "wait 0.1", "up");
         Near(new Vector2(1.4f, 2f), Walls().Single().b);
 
-        Run("key Alpha2", "mouse 0 -2", "down", "up", "wait 0.1");
+        Run("key Alpha2", "mouse 0 -2", "down", "wait 0.1", "up");
         Assert.True(residue == null);
         Assert.True(enemyWall == null);
     }
@@ -90,16 +90,16 @@ public class SkillTests : SceneTest
         State.skill1Cooldown = 0f;
         State.skill2Cooldown = 0f;
         scene.skillSystem.keepSegmentMinLength = 0.2f;
-        Run("key Alpha1", "drag -2 2 2 2", "key Alpha2", "mouse 1.3 2", "down", "up");
+        Run("key Alpha1", "drag -2 2 2 2", "key Alpha2", "mouse 1.3 2", "down", "wait 0.1", "up");
         Near(new Vector2(0.7f, 2f), Walls().Single().b);
 
         // An end between r and r + boundaryEps: kept whole, or trimmed with cutWhenTangentOrEndpoint.
         scene.skillSystem.boundaryEps = 0.2f;
-        Run("key Alpha1", "drag 0 -2 1 -2", "key Alpha2", "mouse 0.3 -2", "down", "up");
+        Run("key Alpha1", "drag 0 -2 1 -2", "key Alpha2", "mouse 0.3 -2", "down", "wait 0.1", "up");
         Near(new Vector2(1f, -2f), Walls()[1].b);
 
         scene.skillSystem.cutWhenTangentOrEndpoint = true;
-        Run("key Alpha2", "mouse 0.3 -2", "down", "up");
+        Run("key Alpha2", "mouse 0.3 -2", "down", "wait 0.1", "up");
         Near(new Vector2(0.9f, -2f), Walls()[1].b);
     }
 

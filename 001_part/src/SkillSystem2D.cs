@@ -432,8 +432,8 @@ public partial class SkillSystem2D : MonoBehaviour
         float t0, t1; int hit = SegmentCircleIntersections(A, B, O, r, out t0, out t1);
         if (hit == 0)
         {
-            // 无严格交点：两端都在容差圈外才保留整段，否则整段擦除
-            if (!aIn && !bIn) result.Add((A, B));
+            // 无严格交点：两端都在容差圈内才整段擦除，否则保留整段
+            if (!(aIn && bIn)) result.Add((A, B));
             return result;
         }
 
