@@ -94,6 +94,7 @@ public class GameScene
         music.sfxSource = Child("SFX", player.transform).AddComponent<AudioSource>();
         music.loopSource = Child("Swim", player.transform).AddComponent<AudioSource>();
         player.AddComponent<PlayerActionState>();
+        player.AddComponent<DamageableEntity>();
         cameraObject.AddComponent<CameraFollow2D>().target = player.transform;
 
         // Skill systems
@@ -139,7 +140,6 @@ public class GameScene
         enemy.AddComponent<Rigidbody2D>().gravityScale = 0f;
         enemy.AddComponent<CircleCollider2D>().radius = 0.4f;
         enemy.AddComponent<ActorHealth>().uiPrefab = healthBar;
-        enemy.AddComponent<DamageableEntity>();
         enemy.AddComponent<AiMove>();
         var att = enemy.AddComponent<AiAtt>();
         att.bulletPrefab = enemyBullet;
@@ -149,9 +149,10 @@ public class GameScene
         skill.wallLayerMask = LayerMask.GetMask("Wall");
         skill.cursorPrefab = cursor;
 
-        // An enemy that sweeps rectangle attacks and spawns minions
+        // An enemy that sweeps rectangle attacks at the player and spawns minions; it starts off the
+        // map and walks in
         sweeper = Sprite(new GameObject("Sweeper"));
-        sweeper.transform.position = new Vector3(-7f, -5f, 0f);
+        sweeper.transform.position = new Vector3(-30f, 0f, 0f);
         var sweep = sweeper.AddComponent<EnemyBehavior>();
         sweep.playerTransform = player.transform;
         sweep.hitLayers = 1 << player.layer;

@@ -142,9 +142,10 @@ public class EnemyTests : SceneTest
     }
 
     [Fact]
-    public void TheRectangleAttackHitsEachDamageableEntityInTheBoxAfterTheWarning()
+    public void TheRectangleAttackHitsThePlayerThroughDamageableEntityAfterTheWarning()
     {
-        ActorHealth target = StillEnemy(0.5f, 0.5f);
+        WithoutEnemies();
+        ActorHealth target = playerHealth;
         scene.sweeper.SetActive(true);
         scene.sweeper.transform.position = new Vector3(-3f, 0f, 0f);
         var sweep = scene.sweeper.GetComponent<EnemyBehavior>();
@@ -154,12 +155,12 @@ public class EnemyTests : SceneTest
         Run("wait 0.5");
         LineRenderer box = scene.sweeper.GetComponent<LineRenderer>();
         Assert.Equal((5, sweep.warningColor), (box.positionCount, box.startColor));
-        Assert.Equal(5, target._hp);
+        Assert.Equal(20, target._hp);
 
         string log = Output("wait 0.6");
-        Assert.Contains("Enemy 被擊中了！ 受到傷害: 99", log);
-        Assert.True(target == null);
-        Assert.Equal(20, playerHealth._hp);
+        Assert.Contains("Player 被擊中了！ 受到傷害: 99", log);
+        Assert.Equal(20 - 99, target._hp);
+        Assert.True(scene.player == null);
     }
 
     [Fact]
