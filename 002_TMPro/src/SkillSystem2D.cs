@@ -163,9 +163,8 @@ public partial class SkillSystem2D : MonoBehaviour
             // 2 包围圈中心点与任意线段有交点即为 True
             bool near = WallIntersectsCircle(other, center, effR);
 
-            // A wall under the centre point that also meets the circle is flattened a second time
-            // here.
-            if (!near)
+            // The wall under the centre point was flattened above and is skipped here.
+            if (!near || other == centerWall)
                 continue;
 
             // 全部壓縮為非零長度
