@@ -183,7 +183,11 @@ public class EnemyTests : SceneTest
     {
         WithoutEnemies();
         Assert.Contains("挖洞模式開啟", Output("key E"));
-        Run("drag 1 1 3 3", "drag 13 0 15 0");
+        Run("mouse 1 1", "down", "mouse 3 3");
+        SpriteRenderer preview = scene.maskSystem.GetComponentInChildren<SpriteRenderer>();
+        float units = preview.sprite.rect.width / preview.sprite.pixelsPerUnit;
+        Near(new Vector2(2f, 2f), preview.transform.localScale * units);
+        Run("up", "drag 13 0 15 0");
 
         Assert.Equal(1, scene.maskSystem.GetDigDepthAtPosition(new Vector2(2f, 2f)));
         Assert.Equal(0, scene.maskSystem.GetDigDepthAtPosition(new Vector2(5f, 5f)));

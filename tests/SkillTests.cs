@@ -85,7 +85,7 @@ public class SkillTests : SceneTest
     }
 
     [Fact]
-    public void EraseGeometryDropsShortPiecesAndTrimsTheTouchedEndOnlyWhenAsked()
+    public void EraseGeometryDropsShortPiecesAndAWallWhoseEndsBothCountAsInside()
     {
         State.skill1Cooldown = 0f;
         State.skill2Cooldown = 0f;
@@ -93,14 +93,10 @@ public class SkillTests : SceneTest
         Run("key Alpha1", "drag -2 2 2 2", "key Alpha2", "mouse 1.3 2", "down", "wait 0.1", "up");
         Near(new Vector2(0.7f, 2f), Walls().Single().b);
 
-        // An end between r and r + boundaryEps: kept whole, or trimmed with cutWhenTangentOrEndpoint.
+        // One end inside the circle, the other between r and r + boundaryEps: the whole wall goes.
         scene.skillSystem.boundaryEps = 0.2f;
         Run("key Alpha1", "drag 0 -2 1 -2", "key Alpha2", "mouse 0.3 -2", "down", "wait 0.1", "up");
-        Near(new Vector2(1f, -2f), Walls()[1].b);
-
-        scene.skillSystem.cutWhenTangentOrEndpoint = true;
-        Run("key Alpha2", "mouse 0.3 -2", "down", "wait 0.1", "up");
-        Near(new Vector2(0.9f, -2f), Walls()[1].b);
+        Assert.Single(Walls());
     }
 
     [Fact]
@@ -188,6 +184,12 @@ public class SkillTests : SceneTest
         Assert.Null(Label(1));
         Assert.False(item.cooldownMask.enabled);
         Assert.Equal(1f, item.skillIcon.color.a);
+        Assert.True(item.skillButton.interactable);
+
+        item.BeginCooldown(0f);
+        Run("wait 0.05");
+        Assert.Null(Label(1));
+        Assert.False(item.cooldownMask.enabled);
         Assert.True(item.skillButton.interactable);
     }
 

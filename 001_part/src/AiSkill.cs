@@ -74,6 +74,12 @@ public class AiSkill : MonoBehaviour
         timer = skillInterval;
     }
 
+    void OnDestroy()
+    {
+        // 釋放 Start 建立的材質
+        if (lr != null) Destroy(lr.material);
+    }
+
     void Update()
     {
         // While a skill is running the countdown is frozen, so the interval is measured from the
@@ -148,6 +154,7 @@ public class AiSkill : MonoBehaviour
         col.size = new Vector2(dist, wallThickness);
 
         Destroy(wallObj, wallDuration);
+        Destroy(wLr.material, wallDuration); // 材質隨牆一起釋放
     }
 
     void Skill_Erase() {

@@ -31,6 +31,7 @@ public class Bullet2D : MonoBehaviour
     private Vector2 _dir;
     private float _speed;
     private PlayerShooting2D _owner; // 發射者 (用來忽略自身碰撞)
+    private bool _hit; // 已命中：銷毀延到幀末，同一物理步的其他碰撞不再處理
 
     void Awake()
     {
@@ -104,6 +105,8 @@ public class Bullet2D : MonoBehaviour
     {
         // 忽略發射者自己
         if (_owner != null && hitTransform.IsChildOf(_owner.transform)) return;
+        if (_hit) return;
+        _hit = true;
 
         // 若打到帶生命系統的物件（例如敵人），可在此扣血
         var hp = hitTransform.GetComponentInParent<ActorHealth>(); 

@@ -49,6 +49,12 @@ public class EnemyBehavior : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        // 釋放 Start 建立的材質
+        if (lineRenderer != null) Destroy(lineRenderer.material);
+    }
+
     /// <summary>
     /// Each frame while not attacking, a roll of 0.35 or more (about 65%) starts an attack in
     /// range, and a lower roll spawns prefabToSpawn in range. Out of range, both branches step

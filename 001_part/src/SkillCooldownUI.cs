@@ -18,6 +18,8 @@ public class SkillCooldownUI : MonoBehaviour
 
     void OnDisable()
     {
+        // 停用時取消待重試的訂閱；再次啟用時 OnEnable 會重新開始
+        CancelInvoke(nameof(TrySubscribeOrWait));
         Unsubscribe();
     }
 

@@ -455,10 +455,9 @@ public partial class SkillSystem2D : MonoBehaviour
             {
                 if (Vector2.Distance(A, P) > minKeepLen) result.Add((A, P));
             }
-            else
+            else if (!(aIn && bIn))
             {
-                // Reached when both endpoints fall on the same side of the tolerant test, such as
-                // a tangent or an endpoint between r and r+boundaryEps.
+                // Reached when both endpoints fall outside the tolerant test, such as a tangent.
                 if (cutWhenTangentOrEndpoint)
                 {
                     // 强制裁掉被“接触”的一头
@@ -476,6 +475,7 @@ public partial class SkillSystem2D : MonoBehaviour
                     result.Add((A, B)); // 仅相切/触端点 → 不裁剪
                 }
             }
+            // 否则一端严格在圆内、另一端在容差圈内：整段都算在圆内，整段擦除
             return result;
         }
 

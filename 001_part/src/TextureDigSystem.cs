@@ -162,12 +162,13 @@ public class TextureDigSystem : MonoBehaviour
         float ppu = sr.sprite.pixelsPerUnit;
         Vector2 pivot = sr.sprite.pivot;
 
-        // Local units times pixels per unit, shifted by the pivot in pixels. With 100 PPU and
-        // pivot (50, 50), local (0.5, -0.2) gives pixel (100, 30).
+        // Local units times pixels per unit, shifted by the pivot in pixels, floored to the pixel
+        // that holds the point. With 100 PPU and pivot (50, 50), local (0.5, -0.2) gives pixel
+        // (100, 30).
         float pixelX = (localPos.x * ppu) + pivot.x;
         float pixelY = (localPos.y * ppu) + pivot.y;
 
-        return new Vector2Int(Mathf.RoundToInt(pixelX), Mathf.RoundToInt(pixelY));
+        return new Vector2Int(Mathf.FloorToInt(pixelX), Mathf.FloorToInt(pixelY));
     }
 
     // 取得地形類型的公開方法
