@@ -107,8 +107,8 @@ public class MaskSystem : MonoBehaviour
         Texture2D tex = new Texture2D(2, 2);
         tex.SetPixels(new[] { Color.white, Color.white, Color.white, Color.white });
         tex.Apply();
-        // A 2 by 2 white texture with a centered pivot, so sr.color alone sets its tint. At 2
-        // pixels per unit the sprite is one unit wide, so localScale equals the dragged size.
+        // A 2 by 2 white texture with a centered pivot, so sr.color alone sets its tint.
+        // At 2 pixels per unit it is one unit wide, so localScale equals the dragged size.
         return Sprite.Create(tex, new Rect(0, 0, 2, 2), Vector2.one * 0.5f, 2f);
     }
 

@@ -106,7 +106,8 @@ public class SkillCooldownItem : MonoBehaviour
     /// <summary>外部调用：开始冷却</summary>
     public void BeginCooldown(float duration)
     {
-        // A negative duration is clamped to 0; Update then ends it on the next frame.
+        // A negative duration is clamped to 0.
+        // A zero duration still runs, so Update ends it on the next frame.
         _cdDuration = Mathf.Max(0f, duration);
         _cdEndTime = Time.time + _cdDuration;
         _running = true;

@@ -162,9 +162,9 @@ public class TextureDigSystem : MonoBehaviour
         float ppu = sr.sprite.pixelsPerUnit;
         Vector2 pivot = sr.sprite.pivot;
 
-        // Local units times pixels per unit, shifted by the pivot in pixels, floored to the pixel
-        // that holds the point. With 100 PPU and pivot (50, 50), local (0.5, -0.2) gives pixel
-        // (100, 30).
+        // Local units times pixels per unit, shifted by the pivot in pixels. With 100 PPU and
+        // pivot (50, 50), local (0.5, -0.2) gives pixel (100, 30).
+        // Floored, so the point gets the pixel that holds it.
         float pixelX = (localPos.x * ppu) + pivot.x;
         float pixelY = (localPos.y * ppu) + pivot.y;
 
