@@ -66,10 +66,8 @@ public class CameraFollow2D : MonoBehaviour
             float minY = minBounds.y + vertExtent;
             float maxY = maxBounds.y - vertExtent;
 
-            Vector3 clamped = smoothed;
-            clamped.x = Mathf.Clamp(smoothed.x, minX, maxX);
-            clamped.y = Mathf.Clamp(smoothed.y, minY, maxY);
-            smoothed = clamped;
+            smoothed.x = Mathf.Clamp(smoothed.x, minX, maxX);
+            smoothed.y = Mathf.Clamp(smoothed.y, minY, maxY);
         }
 
         transform.position = smoothed;

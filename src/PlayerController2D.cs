@@ -49,7 +49,7 @@ public class PlayerController2D : MonoBehaviour
         {
             Vector3 mouseScreen = Input.mousePosition;
             Vector3 mouseWorld = cam.ScreenToWorldPoint(mouseScreen);
-            Vector2 toMouse = (Vector2)(mouseWorld - transform.position);
+            Vector2 toMouse = mouseWorld - transform.position;
             toMouse.Normalize();
 
             // Skips rotation when the cursor is on the player, where the direction would be zero
@@ -66,11 +66,10 @@ public class PlayerController2D : MonoBehaviour
                 // 若 facingAxis == Right，則不需要偏移
 
                 // 平滑旋轉
-                float smooth = rotationSmooth;
                 // Frame-rate independent smoothing: with rotationSmooth 12 at 60 fps each frame
                 // closes about 18% of the remaining angle; 0 means the factor is 0 and the player
                 // never turns.
-                float targetZ = Mathf.LerpAngle(transform.eulerAngles.z, angle, 1f - Mathf.Exp(-smooth * Time.deltaTime));
+                float targetZ = Mathf.LerpAngle(transform.eulerAngles.z, angle, 1f - Mathf.Exp(-rotationSmooth * Time.deltaTime));
                 transform.rotation = Quaternion.Euler(0f, 0f, targetZ);
             }
         }

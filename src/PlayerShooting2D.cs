@@ -93,8 +93,8 @@ public class PlayerShooting2D : MonoBehaviour
         Vector3 origin = firePoint ? firePoint.position : transform.position;
 
         Vector3 mouseScreen = Input.mousePosition;
-        Vector2 dir = (Vector2)(cam.ScreenToWorldPoint(new Vector3(
-            mouseScreen.x, mouseScreen.y, 0f)) - origin);
+        Vector2 dir = cam.ScreenToWorldPoint(new Vector3(
+            mouseScreen.x, mouseScreen.y, 0f)) - origin;
         // A cursor right on the fire point gives no direction, so the player's up axis is used
         // instead.
         if (dir.sqrMagnitude < 0.0001f) dir = transform.up;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 
 public partial class SkillSystem2D : MonoBehaviour
 {
@@ -91,7 +89,7 @@ public partial class SkillSystem2D : MonoBehaviour
         var hits = Physics2D.OverlapCircleAll(worldCenter, effR, erasableMask);
 
         // 記錄當前居中對象
-        Wall2D centerWall = Physics2D.OverlapPoint(new Vector2(center.x, center.y), erasableMask)?.GetComponent<Wall2D>();
+        Wall2D centerWall = Physics2D.OverlapPoint(center, erasableMask)?.GetComponent<Wall2D>();
 
         // === 蓋平：保留原數量並就地縮成「非零長度」的線段 ===
         #region 兩側處理邏輯
@@ -100,7 +98,6 @@ public partial class SkillSystem2D : MonoBehaviour
             // This reads center and effR from the enclosing call. When side >= 0, a drops by
             // 2*effR and b moves 0.02 left; otherwise a moves 0.02 right and b drops by 2*effR.
             Vector2 mid = (w.a + w.b) * 0.5f;
-            Vector2 p = center;
 
             // 若半徑太小，直接保留（避免變成推牆）
             if (effR <= 1e-6f)
@@ -110,14 +107,14 @@ public partial class SkillSystem2D : MonoBehaviour
             Vector2 dir = w.b - w.a;
             // side is the 2D cross product of the wall direction and centre-to-midpoint; e.g. dir
             // (1,0) and toMid (0,1) give 1, which takes the left branch.
-            Vector2 toMid = mid - p;
+            Vector2 toMid = mid - center;
             float side = dir.x * toMid.y - dir.y * toMid.x;
 
             // 如果都是零長度的情況，則直接壓成一個點
             if (dir.sqrMagnitude <= 1e-8f)
             {
                 // A zero-length wall collapses onto the erase centre.
-                w.SetEndpoints(p, p);
+                w.SetEndpoints(center, center);
                 return;
             }
 
