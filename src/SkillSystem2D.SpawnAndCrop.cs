@@ -74,7 +74,7 @@ public partial class SkillSystem2D : MonoBehaviour
     #endregion
 
     #region Erase Logic (crop + split)
-    // Pass 1: 裁剪（对“非当前”对象算 Stay；对“当前”对象强制 Cut，so手在对象内侧也会裁掉）
+    // 裁剪（对“非当前”对象算 Stay；对“当前”对象强制 Cut，so手在对象内侧也会裁掉）
     void EraseCropAtPoint(Vector2 center, float radius)
     {
         // 把 centre 坐標指定到 z = 0（2D位置）

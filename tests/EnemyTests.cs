@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 11 to 16: the camera, the enemies and the mask system.</summary>
+/// <summary>The camera, the enemies and the mask system.</summary>
 public class EnemyTests : SceneTest
 {
     Transform enemy => scene.enemy.transform;

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 1 to 4: move, terrain, shoot, health.</summary>
+/// <summary>The player: move, terrain, shoot, health.</summary>
 public class PlayerTests : SceneTest
 {
     [Fact]

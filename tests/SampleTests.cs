@@ -3,7 +3,7 @@ using TMPro.Examples;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 17 to 19: the TextMesh Pro validators, dropdown sample and text selector.</summary>
+/// <summary>The TextMesh Pro validators, dropdown sample and text selector.</summary>
 public class SampleTests : SceneTest
 {
     static string Type(TMP_InputValidator validator, string input)

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 5 to 10: the three skills, aiming and cooldowns, the cooldown UI, the crosshair.</summary>
+/// <summary>The three skills, aiming and cooldowns, the cooldown UI, the crosshair.</summary>
 public class SkillTests : SceneTest
 {
     public SkillTests()
