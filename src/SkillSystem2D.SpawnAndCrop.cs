@@ -3,7 +3,7 @@ using UnityEngine;
 
 public partial class SkillSystem2D : MonoBehaviour
 {
-    #region Inspector Params
+    #region Gizmo Data
     // 仅用于场景 Gizmos 可视化
     readonly List<(Bounds b, float width, float depth)> _gizmoBounds = new List<(Bounds, float, float)>();
     #endregion
